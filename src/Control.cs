@@ -77,6 +77,8 @@ namespace Regions
 
         Graphics canvas;
 
+        Timer dblclick;
+
         public Rectangle ClientRectangle
         {
             get
@@ -112,6 +114,8 @@ namespace Regions
             image = new Bitmap(this.Size.Width, this.Size.Height);
             canvas = Graphics.FromImage(image);
             contextMenuStrip = new ContextMenuStrip();
+            dblclick = new Timer { Interval = SystemInformation.DoubleClickTime };
+            dblclick.Tick += (sender, e) => dblclick.Stop();
         }
 
         public Control(Control region) : base(region)
@@ -132,6 +136,8 @@ namespace Regions
             image = new Bitmap(region.image);
             canvas = Graphics.FromImage(image);
             contextMenuStrip = new ContextMenuStrip();
+            dblclick = new Timer { Interval = SystemInformation.DoubleClickTime };
+            dblclick.Tick += (sender, e) => dblclick.Stop();
         }
 
         public override SMath.Control.RegionBase Clone()
