@@ -35,7 +35,7 @@ namespace Example
             var file = new ToolStripMenuItem("File");
             file.DropDownItems.Add("Save", null, (s, e) => this.Save());
             var edit = new ToolStripMenuItem("Edit");
-            edit.DropDownItems.Add("Copy", null, (s, e) => this.copied = this.focused == null ? this.copied : this.focused.Clone());
+            edit.DropDownItems.Add("Copy", null, (s, e) => { if (this.focused != null) this.copied = this.focused.Clone(); });
             edit.DropDownItems.Add("Paste", null, (s, e) => { if (this.copied != null) this.Place(this.copied.Clone()); });
             var insert = new ToolStripMenuItem("Insert");
             foreach (MenuButton button in this.plugin.MenuItems)
