@@ -376,6 +376,7 @@ namespace Regions
                 default:
                     break;
             }
+            this.Size = new Size(Math.Max(this.Size.Width, 9), Math.Max(this.Size.Height, 9));
 
             this.image = new Bitmap(this.ClientRectangle.Width, this.ClientRectangle.Height);
             this.canvas = Graphics.FromImage(image);

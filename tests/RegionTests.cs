@@ -116,10 +116,10 @@ public class RegionTests
     }
 
     [Theory]
-    [InlineData(0, 200, 220)]
-    [InlineData(1, 210, 200)]
-    [InlineData(2, 210, 220)]
-    public void DraggingAHolderResizes(int holder, int width, int height)
+    [InlineData(0, 200, 220, 200, 9)]
+    [InlineData(1, 210, 200, 9, 200)]
+    [InlineData(2, 210, 220, 9, 9)]
+    public void DraggingAHolderResizes(int holder, int width, int height, int narrowest, int lowest)
     {
         Region region = Insert();
         region.Focused = true;
@@ -130,6 +130,8 @@ public class RegionTests
         Assert.Equal(new Size(width, height), region.Size);
         Assert.Same(new[] { Cursors.SizeNS, Cursors.SizeWE, Cursors.SizeNWSE }[holder], region.Parent.Cursor);
         AssertShows(region, "OnResize");
+        region.OnMouseMove(At(region, p.X - 300, p.Y - 300));
+        Assert.Equal(new Size(narrowest, lowest), region.Size);
     }
 
     [Fact]
