@@ -255,14 +255,14 @@ namespace Regions
 
         public override void OnMouseDown(MouseEventArgs e)
         {
-            int count;
+            int holderIndex;
             base.OnMouseDown(e);
             if (this.Focused)
             {
                 this.resizeModeEnabled = true;
                 this.MousePosition = e.Location;
-                count = this.holders.FindIndex(x => x.Contains(e.Location.X + this.Location.X + 4, e.Location.Y + this.Location.Y + 4));
-                switch (count)
+                holderIndex = this.holders.FindIndex(x => x.Contains(e.Location.X + this.Location.X + 4, e.Location.Y + this.Location.Y + 4));
+                switch (holderIndex)
                 {
                     case 0:
                         this.resizeDirection = EnumResizeDirection.UpDown;
@@ -289,7 +289,7 @@ namespace Regions
 
         public override void OnMouseMove(MouseEventArgs e)
         {
-            int count;
+            int holderIndex;
             base.OnMouseMove(e);
             if (this.Focused)
             {
@@ -299,8 +299,8 @@ namespace Regions
                 }
                 else
                 {
-                    count = this.holders.FindIndex(x => x.Contains(e.Location.X + this.Location.X + 4, e.Location.Y + this.Location.Y + 4));
-                    switch (count)
+                    holderIndex = this.holders.FindIndex(x => x.Contains(e.Location.X + this.Location.X + 4, e.Location.Y + this.Location.Y + 4));
+                    switch (holderIndex)
                     {
                         case 0:
                             (this.Parent as System.Windows.Forms.Control).Cursor = Cursors.SizeNS;
