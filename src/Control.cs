@@ -219,15 +219,11 @@ namespace Regions
         {
             this.holders = new List<RectangleF>(3);
 
-            float width = HolderWidth;
-            SizeF s = new SizeF(width, width);
-            int rectWidth = rect.Width;
-            int rectHeight = rect.Height;
-            int rectLeft = rect.Location.X, rectTop = rect.Location.Y;
+            SizeF s = new SizeF(HolderWidth, HolderWidth);
 
-            this.holders.Add(new RectangleF(new PointF(rectLeft + (rectWidth - width) / 2 - 1, rectTop + rectHeight - width), s));
-            this.holders.Add(new RectangleF(new PointF(rectLeft + rectWidth - width, rectTop + (rectHeight - width) / 2 - 1), s));
-            this.holders.Add(new RectangleF(new PointF(rectLeft + rectWidth - width, rectTop + rectHeight - width), s));
+            this.holders.Add(new RectangleF(new PointF(rect.X + (rect.Width - HolderWidth) / 2 - 1, rect.Bottom - HolderWidth), s));
+            this.holders.Add(new RectangleF(new PointF(rect.Right - HolderWidth, rect.Y + (rect.Height - HolderWidth) / 2 - 1), s));
+            this.holders.Add(new RectangleF(new PointF(rect.Right - HolderWidth, rect.Bottom - HolderWidth), s));
         }
 
         private void DrawFrame(Graphics g, Rectangle rect, bool focused)
