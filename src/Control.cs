@@ -99,8 +99,8 @@ namespace Regions
         public Control()
         {
             this.Size = new Size(200, 200);
-            this.Click += new MouseEventHandler(OnClick);
-            this.DoubleClick += new MouseEventHandler(OnDoubleClick);
+            this.Click += OnClick;
+            this.DoubleClick += OnDoubleClick;
             this.ResizeHandler += OnResize;
 
             this.resizeDirection = EnumResizeDirection.None;
@@ -120,9 +120,9 @@ namespace Regions
 
         public Control(Control region) : base(region)
         {
-            this.Size = new Size(region.Size.Width, region.Size.Height);
-            this.Click += new MouseEventHandler(OnClick);
-            this.DoubleClick += new MouseEventHandler(OnDoubleClick);
+            this.Size = region.Size;
+            this.Click += OnClick;
+            this.DoubleClick += OnDoubleClick;
             this.ResizeHandler += OnResize;
 
             this.resizeDirection = EnumResizeDirection.None;
@@ -154,7 +154,7 @@ namespace Regions
 
         public Point PointToClient(Point p)
         {
-            return new Point(p.X, p.Y);
+            return p;
         }
 
         public virtual bool ProcessDialogKey(Keys keyData)
@@ -291,7 +291,7 @@ namespace Regions
             {
                 if (this.resizeModeEnabled)
                 {
-                    ResizeHandler(this, new MouseEventArgs(e.Button, e.Clicks, e.X, e.Y, e.Delta));
+                    ResizeHandler(this, e);
                 }
                 else
                 {
